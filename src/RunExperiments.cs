@@ -100,9 +100,10 @@ namespace RunExperiments
             // neither.
             IScenario scenario = _experiment.Scenarios[0];
             IExperimentResponse response = _experiment.Responses[0];
-            // If no value is available, the output is whatever responseValue last held.
-            scenario.GetResponseValue(response, out responseValue);
-            Console.WriteLine("End run: " + scenario.Name + " " + System.DateTime.Now.ToString() + " return value: " + responseValue.ToString() + "\r\n");
+            if (scenario.GetResponseValue(response, out responseValue))
+            {
+                Console.WriteLine("End run: " + scenario.Name + " " + System.DateTime.Now.ToString() + " return value: " + responseValue.ToString() + "\r\n");
+            }
         }
 
 
