@@ -117,8 +117,7 @@ namespace RunExperiments
             {
                 // The loop stops at the first response with a value; scenarios without one add
                 // nothing to the sum or count.
-                bool ret = e.Scenario.GetResponseValue(response, out responseValue); 
-                if (ret) {
+                if (e.Scenario.GetResponseValue(response, out responseValue)) {
                     count_for_response_avg++;
                     _expReturnValue = _expReturnValue + responseValue;
                     Console.WriteLine("End scenario(" + e.Scenario.Name + ") " + System.DateTime.Now.ToString() + " return value: " + responseValue.ToString() + "\r\n");
